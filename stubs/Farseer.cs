@@ -49,13 +49,11 @@ namespace FarseerPhysics.Dynamics
 
         public BodyType BodyType
         {
-            get => (BodyType)body.BodyType;
             set => body.BodyType = (A.Dynamics.BodyType)value;
         }
 
         public bool IsStatic
         {
-            get => BodyType == BodyType.Static;
             set => BodyType = value ? BodyType.Static : BodyType.Dynamic;
         }
 
@@ -73,15 +71,10 @@ namespace FarseerPhysics.Dynamics
 
         public bool SleepingAllowed
         {
-            get => body.SleepingAllowed;
             set => body.SleepingAllowed = value;
         }
 
-        public Vector2 LinearVelocity
-        {
-            get => Vectors.FromAether(body.LinearVelocity);
-            set => body.LinearVelocity = Vectors.ToAether(value);
-        }
+        public Vector2 LinearVelocity => Vectors.FromAether(body.LinearVelocity);
 
         public Fixture CreateFixture(Shape shape) => new Fixture(body.CreateFixture(shape.shape));
 

@@ -21,13 +21,13 @@ namespace Microsoft.Phone.Controls
             XElement xaml = Application.ReadXaml(assembly, source.OriginalString);
             if (xaml == null)
             {
-                NavigationFailed?.Invoke(this, new NavigationFailedEventArgs(source));
+                NavigationFailed?.Invoke(this, new NavigationFailedEventArgs());
                 return false;
             }
             var page = (PhoneApplicationPage)Activator.CreateInstance(
                 assembly.GetType((string)xaml.Attribute(XName.Get("Class", "http://schemas.microsoft.com/winfx/2006/xaml")), true));
             Content = page;
-            var e = new NavigationEventArgs(page, source);
+            var e = new NavigationEventArgs();
             Navigated?.Invoke(this, e);
             page.NavigatedTo(e);
             page.Layout(480, 800);
@@ -37,7 +37,7 @@ namespace Microsoft.Phone.Controls
         // The Back key at the start page: the page is left and the app closes.
         public void GoBack()
         {
-            ((PhoneApplicationPage)Content).NavigatedFrom(new NavigationEventArgs(null, null));
+            ((PhoneApplicationPage)Content).NavigatedFrom(new NavigationEventArgs());
             PhoneApplicationService.Current.Close();
         }
     }

@@ -68,7 +68,7 @@ namespace System.Windows
                     ev.AddEventHandler(target, Delegate.CreateDelegate(ev.EventHandlerType, root, a.Value));
                 else
                     p.SetValue(target, p.PropertyType.IsEnum ? Enum.Parse(p.PropertyType, a.Value)
-                        : Convert.ChangeType(a.Value, p.PropertyType == typeof(object) ? typeof(string) : p.PropertyType, CultureInfo.InvariantCulture));
+                        : Convert.ChangeType(a.Value, p.PropertyType, CultureInfo.InvariantCulture));
             }
             foreach (XElement child in xaml.Elements())
             {
@@ -159,8 +159,6 @@ namespace System.Windows
 
     public class ApplicationUnhandledExceptionEventArgs : EventArgs
     {
-        public Exception ExceptionObject { get; set; }
-        public bool Handled { get; set; }
     }
 }
 
@@ -218,22 +216,10 @@ namespace System.Windows.Navigation
 {
     public class NavigationEventArgs : EventArgs
     {
-        public NavigationEventArgs(object content, Uri uri)
-        {
-            Content = content;
-            Uri = uri;
-        }
-
-        public object Content { get; }
-        public Uri Uri { get; }
     }
 
     public class NavigationFailedEventArgs : EventArgs
     {
-        public NavigationFailedEventArgs(Uri uri) => Uri = uri;
-
-        public Uri Uri { get; }
-        public bool Handled { get; set; }
     }
 }
 

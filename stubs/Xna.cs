@@ -18,7 +18,6 @@ namespace Microsoft.Xna.Framework
 
     public struct Rectangle
     {
-        public int X, Y, Width, Height;
     }
 
     public class GameTimerEventArgs : EventArgs
