@@ -31,7 +31,7 @@ namespace FarseerPhysics.Dynamics
             body.Tag = this;
             // This body's fixture first, the other body's second; false cancels the contact.
             body.OnCollision += (own, other, contact) =>
-                OnCollision == null || OnCollision((Fixture)own.Tag, (Fixture)other.Tag, new Contact(contact));
+                OnCollision == null || OnCollision((Fixture)own.Tag, (Fixture)other.Tag, new Contact());
         }
 
         public event OnCollisionEventHandler OnCollision;
@@ -100,9 +100,6 @@ namespace FarseerPhysics.Dynamics.Contacts
 {
     public class Contact
     {
-        internal readonly A.Dynamics.Contacts.Contact contact;
-
-        internal Contact(A.Dynamics.Contacts.Contact contact) => this.contact = contact;
     }
 }
 
@@ -128,7 +125,7 @@ namespace FarseerPhysics.Factories
         public static Body CreateCircle(World world, float radius, float density)
         {
             Body body = new Body(world);
-            new Fixture(body.body.CreateFixture(new A.Collision.Shapes.CircleShape(radius, density)));
+            body.CreateFixture(new Shape { shape = new A.Collision.Shapes.CircleShape(radius, density) });
             return body;
         }
     }
