@@ -52,7 +52,7 @@ namespace dropping
         private SoundEffect pingSound;
 
         // World for physics calculations and the list of bodies it contains.
-        private World w;
+        private World world;
         /// <summary>
         /// Live dynamic balls, oldest first; createBall evicts index 0 once the list grows past 16.
         /// </summary>
@@ -88,7 +88,7 @@ namespace dropping
             ballSpawnTime = TimeSpan.FromSeconds(1);
 
             // Create the physics world with downward gravity.
-            w = new World(12f * Vector2.UnitY);
+            world = new World(12f * Vector2.UnitY);
 
             // Setup handler for LayoutUpdated event (used for obtaining the ActualHeight).
             LayoutUpdated += new EventHandler(GamePage_LayoutUpdated);
@@ -202,7 +202,7 @@ namespace dropping
                     // lines. The placeholder body only marks a stroke as active and is disposed on
                     // the first move.
                     if (tl.Position.Y < 800 - buttonRow.ActualHeight)
-                        tempEdge = new Body(w);
+                        tempEdge = new Body(world);
                     // Recorded even for presses on the button row, but unused there because
                     // tempEdge stays null.
                     firstTouch = tl;
@@ -264,7 +264,7 @@ namespace dropping
             }
 
             // Step the physics engine.
-            w.Step(Math.Min((float)e.ElapsedTime.TotalMilliseconds * 0.001f, 1f / 30f));
+            world.Step(Math.Min((float)e.ElapsedTime.TotalMilliseconds * 0.001f, 1f / 30f));
         }
 
         // Draw routine for this page (~30 frames per second).
@@ -325,8 +325,7 @@ namespace dropping
 
             // Create edge in box2d world space.
             EdgeShape es = new EdgeShape(new Vector2(-w / 2f, 0), new Vector2(w / 2f, 0));
-            // this.w is the world; the local w declared above holds the length.
-            Body edgeBody = BodyFactory.CreateBody(this.w);
+            Body edgeBody = BodyFactory.CreateBody(world);
             edgeBody.CreateFixture(es);
             edgeBody.Restitution = 0.9f;
             edgeBody.Friction = 0;
@@ -347,7 +346,7 @@ namespace dropping
         private void createBall(Vector2 pos)
         {
             // Create ball in box2d world space.
-            Body ball = BodyFactory.CreateCircle(this.w, 0.1f, 0.1f);
+            Body ball = BodyFactory.CreateCircle(world, 0.1f, 0.1f);
             // Converts pixels to world units at 100 pixels per unit, the scale OnDraw reverses.
             ball.Position = new Vector2(pos.X / 100f, pos.Y / 100f);
             ball.BodyType = BodyType.Dynamic;
