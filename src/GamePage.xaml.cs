@@ -143,15 +143,15 @@ namespace dropping
             pingSound = contentManager.Load<SoundEffect>("ping");
 
             // Create a background color from the phone theme.
-            System.Windows.Media.Color backgroundTemp = (System.Windows.Media.Color)(Application.Current.Resources["PhoneBackgroundColor"]);
+            System.Windows.Media.Color themeColor = (System.Windows.Media.Color)(Application.Current.Resources["PhoneBackgroundColor"]);
             // Theme colors are Silverlight colors and must be converted to the XNA Color type
             // field by field.
-            backgroundColor = new Color(backgroundTemp.R, backgroundTemp.G, backgroundTemp.B, backgroundTemp.A);
+            backgroundColor = new Color(themeColor.R, themeColor.G, themeColor.B, themeColor.A);
 
             // Create a foreground color from the phone theme.
-            backgroundTemp = (System.Windows.Media.Color)(Application.Current.Resources["PhoneForegroundColor"]);
+            themeColor = (System.Windows.Media.Color)(Application.Current.Resources["PhoneForegroundColor"]);
             // Alpha is forced opaque so the tint never makes lines or balls see-through.
-            foregroundColor = new Color(backgroundTemp.R, backgroundTemp.G, backgroundTemp.B, 255);
+            foregroundColor = new Color(themeColor.R, themeColor.G, themeColor.B, 255);
 
             // Start the timer.
             timer.Start();
