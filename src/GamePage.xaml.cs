@@ -424,15 +424,11 @@ namespace dropping
         {
             buttonGrid.Visibility = Visibility.Collapsed;
             volumeGrid.Visibility = Visibility.Visible;
-            volumeGrid.Visibility = Visibility.Collapsed;
-            volumeGrid.Visibility = Visibility.Visible;
         }
 
         private void FrequencyButton_Click(object sender, RoutedEventArgs e)
         {
             buttonGrid.Visibility = Visibility.Collapsed;
-            frequencyGrid.Visibility = Visibility.Visible;
-            frequencyGrid.Visibility = Visibility.Collapsed;
             frequencyGrid.Visibility = Visibility.Visible;
         }
 
@@ -452,8 +448,6 @@ namespace dropping
         {
             volumeGrid.Visibility = Visibility.Collapsed;
             frequencyGrid.Visibility = Visibility.Collapsed;
-            buttonGrid.Visibility = Visibility.Visible;
-            buttonGrid.Visibility = Visibility.Collapsed;
             buttonGrid.Visibility = Visibility.Visible;
         }
     }
