@@ -321,7 +321,7 @@ namespace dropping
             // Determine edge physical properties in screen space.
             float w = Vector2.Distance(p1, p2) / 100f;
             Vector2 pos = Vector2.Lerp(p1, p2, 0.5f) / 100f;
-            float s = (float)Math.Atan2(p2.Y - p1.Y, p2.X - p1.X);
+            float angle = (float)Math.Atan2(p2.Y - p1.Y, p2.X - p1.X);
 
             // Create edge in box2d world space.
             EdgeShape es = new EdgeShape(new Vector2(-w / 2f, 0), new Vector2(w / 2f, 0));
@@ -330,7 +330,7 @@ namespace dropping
             edgeBody.Restitution = 0.9f;
             edgeBody.Friction = 0;
             edgeBody.IsStatic = true;
-            edgeBody.Rotation = s;
+            edgeBody.Rotation = angle;
             edgeBody.Position = pos;
             // Stored as a boxed float; OnDraw unboxes it to scale the texture, so it must stay a
             // float.
