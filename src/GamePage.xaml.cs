@@ -319,12 +319,12 @@ namespace dropping
         private Body createEdge(Vector2 p1, Vector2 p2)
         {
             // Determine edge physical properties in screen space.
-            float w = Vector2.Distance(p1, p2) / 100f;
+            float length = Vector2.Distance(p1, p2) / 100f;
             Vector2 pos = Vector2.Lerp(p1, p2, 0.5f) / 100f;
             float angle = (float)Math.Atan2(p2.Y - p1.Y, p2.X - p1.X);
 
             // Create edge in box2d world space.
-            EdgeShape es = new EdgeShape(new Vector2(-w / 2f, 0), new Vector2(w / 2f, 0));
+            EdgeShape es = new EdgeShape(new Vector2(-length / 2f, 0), new Vector2(length / 2f, 0));
             Body edgeBody = BodyFactory.CreateBody(world);
             edgeBody.CreateFixture(es);
             edgeBody.Restitution = 0.9f;
@@ -334,7 +334,7 @@ namespace dropping
             edgeBody.Position = pos;
             // Stored as a boxed float; OnDraw unboxes it to scale the texture, so it must stay a
             // float.
-            edgeBody.UserData = w;
+            edgeBody.UserData = length;
             // Only edges raise the ping; balls hitting balls are handled separately.
             edgeBody.OnCollision += edgeBody_OnCollision;
             return edgeBody;
